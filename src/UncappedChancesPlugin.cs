@@ -186,7 +186,7 @@ namespace UncappedChances
                 // Resetting to 1 stops later bombs reusing the count.
                 StickyBombScaleTracker.LastCreatedBombCount = 1;
 
-                // Example: 4 rolls give 1.9x; the 3.2x cap is reached at 8 rolls.
+                // Example: 4 rolls give 1.9x; 8 give 3.1x and the 3.2x cap is reached at 9 rolls.
                 float scaleFactor = Mathf.Clamp(1f + 0.3f * (bomb - 1), 1f, 3.2f);
                 self.transform.localScale *= scaleFactor;
             }
