@@ -69,10 +69,8 @@ namespace RoR2
 
     public static class Util
     {
-        private static readonly System.Random Source = new System.Random();
-
         // The master's luck is not rebuilt.
-        public static bool CheckRoll(float percentChance, CharacterMaster master) => Source.NextDouble() * 100.0 < percentChance;
+        public static bool CheckRoll(float percentChance, CharacterMaster master) => Random.Source.NextDouble() * 100.0 < percentChance;
 
         public static Quaternion QuaternionSafeLookRotation(Vector3 forward) => new Quaternion();
     }

@@ -132,7 +132,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        private static readonly System.Random Source = new System.Random();
+        internal static readonly System.Random Source = new System.Random();
 
         public static Quaternion rotation => new Quaternion();
 
