@@ -19,8 +19,7 @@ victim.transform.position = new Vector3(10f, 0f, 5f);
 
 GlobalEventManager events = new GlobalEventManager();
 events.OnCharacterDeath(new DamageReport { attackerMaster = attacker.master, attackerTeamIndex = TeamIndex.Player, victimBody = victim });
-DamageInfo hit = new DamageInfo { attacker = attacker.gameObject, damage = 100f, procCoefficient = args.Length > 2 ? float.Parse(args[2], CultureInfo.InvariantCulture) : 1f };
-events.ProcessHitEnemy(hit, victim.gameObject);
+events.ProcessHitEnemy(new DamageInfo { attacker = attacker.gameObject, damage = 100f, procCoefficient = args.Length > 2 ? float.Parse(args[2], CultureInfo.InvariantCulture) : 1f }, victim.gameObject);
 
 foreach (GameObject spawned in NetworkServer.Spawned)
 {
@@ -29,4 +28,3 @@ foreach (GameObject spawned in NetworkServer.Spawned)
     else
         Console.WriteLine($"Pack at {spawned.transform.position}, team {spawned.GetComponent<TeamFilter>().teamIndex}, velocity {spawned.GetComponent<Rigidbody>().velocity}");
 }
-Console.WriteLine($"Proc coefficient after the hit: {hit.procCoefficient}");

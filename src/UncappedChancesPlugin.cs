@@ -152,20 +152,17 @@ namespace UncappedChances
                     ProjectileManager.instance.FireProjectile(info);
                 }
 
-                // Suppress vanilla's on-hit procs for this hit.
-                float originalProc = damageInfo.procCoefficient;
-                // A zero coefficient makes the base game skip its proc items, including its own
-                // sticky bomb.
-                damageInfo.procCoefficient = 0f;
+                // With no stacks held the base game skips only its own sticky bomb for this hit.
+                int heldStacks = attackerBody.inventory.GetItemCount(RoR2Content.Items.StickyBomb);
+                attackerBody.inventory.RemoveItem(RoR2Content.Items.StickyBomb, heldStacks);
                 try
                 {
                     orig(self, damageInfo, victim);
                 }
                 finally
                 {
-                    // Restored in finally so later consumers of the same DamageInfo see the real
-                    // coefficient even if orig throws.
-                    damageInfo.procCoefficient = originalProc;
+                    // Restored in finally so the attacker keeps its stacks even if orig throws.
+                    attackerBody.inventory.GiveItem(RoR2Content.Items.StickyBomb, heldStacks);
                 }
                 return;
             }

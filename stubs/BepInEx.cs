@@ -5,13 +5,9 @@ using UnityEngine;
 
 namespace BepInEx
 {
-    [AttributeUsage(AttributeTargets.Class)]
     public class BepInPlugin : Attribute
     {
-        public BepInPlugin(string GUID, string Name, string Version)
-        {
-            this.Name = Name;
-        }
+        public BepInPlugin(string GUID, string Name, string Version) => this.Name = Name;
 
         public string Name { get; }
     }
@@ -34,10 +30,7 @@ namespace BepInEx.Logging
     {
         private readonly string sourceName;
 
-        public ManualLogSource(string sourceName)
-        {
-            this.sourceName = sourceName;
-        }
+        public ManualLogSource(string sourceName) => this.sourceName = sourceName;
 
         public void LogInfo(object data) => Write("Info", data);
 

@@ -52,6 +52,8 @@ namespace RoR2
         public int GetItemCount(ItemDef itemDef) => counts.TryGetValue(itemDef, out int count) ? count : 0;
 
         public void GiveItem(ItemDef itemDef, int count) => counts[itemDef] = GetItemCount(itemDef) + count;
+
+        public void RemoveItem(ItemDef itemDef, int count) => GiveItem(itemDef, -count);
     }
 
     public class ItemDef
@@ -107,7 +109,6 @@ namespace RoR2
 
     public enum DamageColorIndex
     {
-        Default,
         Item
     }
 }

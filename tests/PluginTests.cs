@@ -15,6 +15,7 @@ namespace UncappedChances.Tests
         private static readonly StringWriter LoadOutput = new StringWriter();
         private static readonly CharacterBody Victim = new GameObject("Victim").AddComponent<CharacterBody>();
         private static float GameCoefficient;
+        private static int? GameStickyBombs;
 
         // Loads the plugin once, as the loader does; this hook, added first, runs inside the plugin's.
         static PluginTests()
@@ -22,6 +23,7 @@ namespace UncappedChances.Tests
             On.RoR2.GlobalEventManager.ProcessHitEnemy += (orig, self, damageInfo, victim) =>
             {
                 GameCoefficient = damageInfo.procCoefficient;
+                GameStickyBombs = damageInfo.attacker?.GetComponent<CharacterBody>().inventory.GetItemCount(RoR2Content.Items.StickyBomb);
                 orig(self, damageInfo, victim);
             };
             TextWriter console = Console.Out;
@@ -93,7 +95,7 @@ namespace UncappedChances.Tests
         [Fact]
         public void HitFiresOneBombOfEveryRoll()
         {
-            Assert.Equal(1f, Hit(40, 1f).procCoefficient);
+            Assert.Equal(40, Hit(40, 1f).attacker.GetComponent<CharacterBody>().inventory.GetItemCount(RoR2Content.Items.StickyBomb));
             Assert.Equal(360f, Assert.Single(Bombs()).damage, 3);
         }
 
@@ -110,11 +112,12 @@ namespace UncappedChances.Tests
         }
 
         [Fact]
-        public void CoefficientScalesTheChanceAndIsZeroInsideTheGame()
+        public void CoefficientScalesTheChanceAndReachesTheGameWithNoStacks()
         {
             Hit(40, 0.5f);
             Assert.Equal(180f, Assert.Single(Bombs()).damage, 3);
-            Assert.Equal(0f, GameCoefficient);
+            Assert.Equal(0.5f, GameCoefficient);
+            Assert.Equal(0, GameStickyBombs);
         }
 
         [Fact]
