@@ -122,8 +122,7 @@ namespace UncappedChances
                 {
                     // If the hit point equals the victim's position the direction is zero, hence
                     // the random rotation.
-                    Vector3 toVictim = damageInfo.position - victim.transform.position;
-                    Vector3 dir = toVictim.normalized;
+                    Vector3 dir = (damageInfo.position - victim.transform.position).normalized;
                     Quaternion rotation = dir != Vector3.zero
                         ? Util.QuaternionSafeLookRotation(dir)
                         : UnityEngine.Random.rotation;
