@@ -178,12 +178,12 @@ namespace UncappedChances
             // Only counts above 1 scale; any StickyBomb that starts next consumes the value.
             if (self.name.StartsWith("StickyBomb") && StickyBombScaleTracker.LastCreatedBombCount > 1)
             {
-                int bomb = StickyBombScaleTracker.LastCreatedBombCount;
+                int bombCount = StickyBombScaleTracker.LastCreatedBombCount;
                 // Resetting to 1 stops later bombs reusing the count.
                 StickyBombScaleTracker.LastCreatedBombCount = 1;
 
                 // Example: 4 rolls give 1.9x; 8 give 3.1x and the 3.2x cap is reached at 9 rolls.
-                float scaleFactor = Mathf.Clamp(1f + 0.3f * (bomb - 1), 1f, 3.2f);
+                float scaleFactor = Mathf.Clamp(1f + 0.3f * (bombCount - 1), 1f, 3.2f);
                 self.transform.localScale *= scaleFactor;
             }
         }
